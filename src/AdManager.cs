@@ -3,6 +3,7 @@
 
 using UnityEngine;
 using System;
+using Object = System.Object;
 using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System;
+
+public class Reward : ScriptableObject
+{
+	public Int32 amount;
+}

@@ -159,7 +159,8 @@ public abstract class AdManager : MonoBehaviour
 		{
 			AnalyticsManager.SendEvent( "video_request", "zone", zoneId, "network", manager ? manager.GetType().Name : "none" );
 			s_lastRequestedZoneId = zoneId;
-			s_lastShownInstance = manager;
+			// An ad or offer on screen keeps its network for the completion handlers.
+			if( !s_isShowingAd ) s_lastShownInstance = manager;
 		}
 
 		return manager != null;
@@ -207,6 +208,7 @@ public abstract class AdManager : MonoBehaviour
 					StaticLocalLog( "Cycling manager in queue as it has reached the cycle view cap: {0}, {1}", manager.Id, manager.m_cycleCap );
 					s_queue.RemoveAt( i );
 					s_queue.Add( manager );
+					manager.m_cycleViews = 0;
 				}
 
 				// The queue is reordered before the ad is shown, and the loop returns right after,

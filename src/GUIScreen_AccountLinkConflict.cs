@@ -78,6 +78,8 @@ public class GUIScreen_AccountLinkConflict : GUIScreen
 	{
 		base.OnClosing();
 
+		m_linkAccountTask.Restarted -= OnLinkAccountTaskResetted;
+		m_linkAccountTask.Finished -= OnLinkAccountTaskFinished;
 		dontLinkButton.Clicked -= OnDontLinkButtonClicked;
 		player.button.Clicked -= OnCurrentPlayerButtonClicked;
 		otherPlayer.button.Clicked -= OnOtherPlayerButtonClicked;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior( DisableTestParallelization = true )]
@@ -89,7 +90,7 @@ public class AdTests : IDisposable
 	public void CycleCapMovesTheNetworkToTheBackUnlessCyclingIsOff()
 	{
 		Configure( true, 2, -1, "second", "first" );
-		Assert.Equal( new[] { "second", "second", "first" }, new[] { ShowAd(), ShowAd(), ShowAd() } );
+		Assert.Equal( new[] { "second", "second", "first", "second", "second", "first" }, new[] { ShowAd(), ShowAd(), ShowAd(), ShowAd(), ShowAd(), ShowAd() } );
 		Configure( false, 1, -1, "second", "first" );
 		Assert.Equal( new[] { "second", "second" }, new[] { ShowAd(), ShowAd() } );
 	}
@@ -101,6 +102,28 @@ public class AdTests : IDisposable
 		Assert.Equal( "second", ShowAd() );
 		Configure( false, 1, -1 );
 		Assert.Equal( "second", ShowAd() );
+	}
+
+	/// <summary>
+	/// A network whose ad plays until the test ends it, as a real network's does.
+	/// </summary>
+	class PlayingNetwork : AdManager
+	{
+		public override String Id { get { return name; } }
+		protected override Boolean CanShowAdForZone( String zoneId ) { return zoneId == "level"; }
+		public void End() { HandleShowAdFinished( true ); }
+	}
+
+	[Fact]
+	public void ARequestForAnotherZoneWhileAnAdPlaysKeepsThePlayingNetwork()
+	{
+		PlayingNetwork network = new GameObject( "playing_" + s_scenes ).AddComponent<PlayingNetwork>();
+		Configure( true, 1, -1, "playing" );
+		Boolean? shown = null;
+		AdManager.ShowAd( "level", ( s ) => shown = s );
+		Assert.False( AdManager.CanShowAd( "bonus" ) );
+		Assert.Contains( "video_complete zone_id=level source=playing", Log( network.End ) );
+		Assert.True( shown );
 	}
 
 	[Fact]

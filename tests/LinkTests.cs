@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 public class LinkTests : IDisposable
@@ -107,6 +108,22 @@ public class LinkTests : IDisposable
 		Assert.Equal( OnlineTask_LinkAccount.ConflictResolution.Abort, task.CurrentConflictResolution );
 		Assert.Single( m_server.Requests );
 		Assert.Null( task.Account.AccountId );
+	}
+
+	[Fact]
+	public void AClosedScreenNoLongerFollowsItsTask()
+	{
+		GUIScreen hub = new GameObject( "Hub" ).AddComponent<GUIScreen>();
+		hub.transition = hub.gameObject.AddComponent<GUITransition>();
+		GUIScreenManager.PushScreen( hub );
+		m_screen.transition.duration = 0.0F;
+		OnlineTask_LinkAccount task = Conflict();
+		m_screen.player.button.OnClick();
+		m_screen.confirmLinkAccountButton.OnClick();
+		GUIScreenManager.PopScreen();
+		Finish( task );
+		Assert.True( hub.transition.IsShowing );
+		GUIScreenManager.PopScreen();
 	}
 
 	[Theory]

@@ -54,7 +54,7 @@ public class GUIScreen_AccountLinkConflict : GUIScreen
 
 		// Assumes ShouldShow was true, because a null task here would throw.
 		m_linkAccountTask = OnlineManager.Instance.CurrentTask as OnlineTask_LinkAccount;
-		m_linkAccountTask.Restarted += OnLinkAccountTaskResetted;
+		m_linkAccountTask.Restarted += OnLinkAccountTaskRestarted;
 		m_linkAccountTask.Finished += OnLinkAccountTaskFinished;
 
 		accountIconSprite.spriteName = m_linkAccountTask.Account.iconName;
@@ -78,7 +78,7 @@ public class GUIScreen_AccountLinkConflict : GUIScreen
 	{
 		base.OnClosing();
 
-		m_linkAccountTask.Restarted -= OnLinkAccountTaskResetted;
+		m_linkAccountTask.Restarted -= OnLinkAccountTaskRestarted;
 		m_linkAccountTask.Finished -= OnLinkAccountTaskFinished;
 		dontLinkButton.Clicked -= OnDontLinkButtonClicked;
 		player.button.Clicked -= OnCurrentPlayerButtonClicked;
@@ -182,7 +182,7 @@ public class GUIScreen_AccountLinkConflict : GUIScreen
 	/// <summary>
 	/// The task reported another conflict, so the screen returns to the choice panel.
 	/// </summary>
-	void OnLinkAccountTaskResetted( OnlineTask task )
+	void OnLinkAccountTaskRestarted( OnlineTask task )
 	{
 		confirmLinkAccountTransition.Hide();
 		confirmSwitchProfileTransition.Hide();

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json;
 
 /// <summary>
-/// Does Unity's part for the game's scripts: builds the scene, runs frames, and calls each job as
+/// Does Unity's part for the game's scripts: builds the scene, runs frames, and uses each feature as
 /// the rest of the game and the player would, printing what it gives back.
 /// </summary>
 public static class Program
